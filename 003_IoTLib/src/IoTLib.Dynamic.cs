@@ -1,0 +1,420 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+namespace IoTLib
+{
+    public class LogArgs : EventArgs
+    {
+        private string _file;
+        private int _line;
+        private string _func;
+        private int _severity;
+        private string _content;
+
+        /// <summary>
+        /// All three pointers must point to zero-terminated native strings that stay valid during
+        /// this call; they are copied into managed strings here, so the event args do not keep
+        /// native memory alive.
+        /// </summary>
+        public unsafe LogArgs(sbyte* file, int line, sbyte* func, int severity, sbyte* content)
+        {
+            this._file = new string(file);
+            this._line = line;
+            this._func = new string(func);
+            this._severity = severity;
+            this._content = new string(content);
+        }
+
+        public string File
+        {
+            get
+            {
+                return this._file;
+            }
+        }
+
+        public int Line
+        {
+            get
+            {
+                return this._line;
+            }
+        }
+
+        public string Func
+        {
+            get
+            {
+                return this._func;
+            }
+        }
+
+        public int Severity
+        {
+            get
+            {
+                return this._severity;
+            }
+        }
+
+        public string Content
+        {
+            get
+            {
+                return this._content;
+            }
+        }
+    }
+
+    public class TopicArgs : EventArgs
+    {
+        private string _topic;
+
+        /// <summary>
+        /// Reads a native string object whose character data sits at the start, with the length at
+        /// offset 0x10 and the capacity at 0x14. A capacity of 0x10 or more means the text lives in
+        /// a separate heap buffer whose pointer is stored at offset 0; below that, the text is held
+        /// inline in the object's first 16 bytes.
+        /// </summary>
+        public unsafe TopicArgs(std.NativeStringBuffer* topic)
+        {
+            sbyte* buf;
+            uint size = *(uint*)((byte*)topic + 0x10);
+            uint capacity = *(uint*)((byte*)topic + 0x14);
+            if (capacity >= 0x10)
+            {
+                buf = *(sbyte**)topic;
+            }
+            else
+            {
+                buf = (sbyte*)topic;
+            }
+            // Copies exactly size bytes, so the text does not need a terminating zero; for example
+            // size 5 yields a five-character string even if later bytes are not zero.
+            this._topic = new string(buf, 0, (int)size);
+        }
+
+        public string Topic
+        {
+            get
+            {
+                return this._topic;
+            }
+        }
+    }
+
+    public class BasicArgs : EventArgs
+    {
+        private ValueType _iotBasic;
+
+        public ValueType TslBasic
+        {
+            get
+            {
+                return this._iotBasic;
+            }
+        }
+    }
+
+    public class TslRequestArgs : EventArgs
+    {
+        private ValueType _iotRequest;
+
+        public ValueType TslRequest
+        {
+            get
+            {
+                return this._iotRequest;
+            }
+        }
+    }
+
+    public class TslReponseArgs : EventArgs
+    {
+        private ValueType _iotRes;
+
+        public ValueType TslRequest
+        {
+            get
+            {
+                return this._iotRes;
+            }
+        }
+    }
+
+    public struct IoTDeviceAuth
+    {
+        public string productKey;
+        public string deviceId;
+        public string deviceSecret;
+    }
+
+    public struct IoTProductAuth
+    {
+        public string productKey;
+        public string productSecret;
+    }
+
+    public struct IoTTslBasic
+    {
+        public string traceId;
+        public string version;
+        public string deviceId;
+    }
+
+    public struct IoTTslRequest
+    {
+        public string method;
+        public string @params;
+    }
+
+    public struct IoTTslResponse
+    {
+        public string code;
+        public string message;
+        public string data;
+    }
+
+    public delegate void TslTopicCallback(TopicArgs topicArgs);
+
+    public delegate void ConnectStateCallback([MarshalAs(UnmanagedType.U1)] bool isConnected);
+
+    public delegate void TslBasicCallback(BasicArgs basicArgs);
+
+    public delegate void TslReqestCallback(TslRequestArgs reqArgs);
+
+    public delegate void TslResponseCallback(TslReponseArgs resArgs);
+
+    public delegate void MyLogCallBack(LogArgs logArgs);
+
+    public struct CliIoTConfig
+    {
+        public string host;
+        public string version;
+        public string deviceName;
+        public ValueType device;
+    }
+
+    public class IoT
+    {
+        private static IoT _pIoT = null;
+        private MyLogCallBack pLogCallback;
+        private TslTopicCallback pTopicCallback;
+        private TslBasicCallback pBasicCallback;
+        private TslReqestCallback pRequestCallback;
+        private TslResponseCallback pResponseCallback;
+        private ConnectStateCallback pConnectStateCallback;
+        private unsafe IoTHttp* _pIoTHttp;
+        private unsafe IoTMqtt* _pIoTMqtt;
+        private ValueType _ioTDeviceAuth;
+
+        /// <summary>
+        /// Frees the HTTP client first and then the MQTT client. Each pointer is set to null after
+        /// it is freed, so a second call to Stop or Dispose skips the branches instead of freeing
+        /// the same memory twice.
+        /// </summary>
+        private unsafe void FreeMemory()
+        {
+            IoTMqtt* mqtt;
+            IoTHttp* http;
+            IoTHttp* tmp0 = this._pIoTHttp;
+            if (tmp0 != null)
+            {
+                http = tmp0;
+                // The native destructor has to run before the memory is released, because it may
+                // still read the object's fields.
+                NativeModule.DestroyIoTHttp(http);
+                // The size passed here has to match the size the native allocation used for this
+                // object.
+                NativeModule.DeleteSized((void*)http, 4u);
+                this._pIoTHttp = null;
+            }
+            IoTMqtt* tmp2 = this._pIoTMqtt;
+            if (tmp2 != null)
+            {
+                mqtt = tmp2;
+                NativeModule.DestroyIoTMqtt(mqtt);
+                NativeModule.DeleteSized((void*)mqtt, 4u);
+                this._pIoTMqtt = null;
+            }
+        }
+
+        /// <summary>
+        /// The constructor is private, so every caller shares the one instance handed out by
+        /// Instance.
+        /// </summary>
+        private unsafe IoT()
+        {
+            this._pIoTHttp = null;
+            this._pIoTMqtt = null;
+        }
+
+        public ValueType DeviceAuthProperty
+        {
+            get
+            {
+                return this._ioTDeviceAuth;
+            }
+        }
+
+        public event ConnectStateCallback ConnectStateEvent
+        {
+            add
+            {
+                // The add and remove accessors rewrite the delegate field with no lock, so
+                // subscribing from several threads at once can lose a handler.
+                this.pConnectStateCallback = (ConnectStateCallback)Delegate.Combine(this.pConnectStateCallback, value);
+            }
+            remove
+            {
+                this.pConnectStateCallback = (ConnectStateCallback)Delegate.Remove(this.pConnectStateCallback, value);
+            }
+        }
+
+        /// <summary>
+        /// A null check guards each raise method, so raising with no subscribers does nothing.
+        /// Between the check and the call, the field is read a second time.
+        /// </summary>
+        public void raise_ConnectStateEvent([MarshalAs(UnmanagedType.U1)] bool isConnected)
+        {
+            if (this.pConnectStateCallback != null)
+            {
+                this.pConnectStateCallback(isConnected);
+            }
+        }
+
+        public event MyLogCallBack LogEvent
+        {
+            add
+            {
+                this.pLogCallback = (MyLogCallBack)Delegate.Combine(this.pLogCallback, value);
+            }
+            remove
+            {
+                this.pLogCallback = (MyLogCallBack)Delegate.Remove(this.pLogCallback, value);
+            }
+        }
+
+        public void raise_LogEvent(LogArgs logArgs)
+        {
+            if (this.pLogCallback != null)
+            {
+                this.pLogCallback(logArgs);
+            }
+        }
+
+        public event TslTopicCallback TopicEvent
+        {
+            add
+            {
+                this.pTopicCallback = (TslTopicCallback)Delegate.Combine(this.pTopicCallback, value);
+            }
+            remove
+            {
+                this.pTopicCallback = (TslTopicCallback)Delegate.Remove(this.pTopicCallback, value);
+            }
+        }
+
+        public void raise_TopicEvent(TopicArgs topicArgs)
+        {
+            if (this.pTopicCallback != null)
+            {
+                this.pTopicCallback(topicArgs);
+            }
+        }
+
+        public event TslBasicCallback BasicEvent
+        {
+            add
+            {
+                this.pBasicCallback = (TslBasicCallback)Delegate.Combine(this.pBasicCallback, value);
+            }
+            remove
+            {
+                this.pBasicCallback = (TslBasicCallback)Delegate.Remove(this.pBasicCallback, value);
+            }
+        }
+
+        public void raise_BasicEvent(BasicArgs basicArgs)
+        {
+            if (this.pBasicCallback != null)
+            {
+                this.pBasicCallback(basicArgs);
+            }
+        }
+
+        public event TslReqestCallback RequestEvent
+        {
+            add
+            {
+                this.pRequestCallback = (TslReqestCallback)Delegate.Combine(this.pRequestCallback, value);
+            }
+            remove
+            {
+                this.pRequestCallback = (TslReqestCallback)Delegate.Remove(this.pRequestCallback, value);
+            }
+        }
+
+        public void raise_RequestEvent(TslRequestArgs reqArgs)
+        {
+            if (this.pRequestCallback != null)
+            {
+                this.pRequestCallback(reqArgs);
+            }
+        }
+
+        public event TslResponseCallback ResponseEvent
+        {
+            add
+            {
+                this.pResponseCallback = (TslResponseCallback)Delegate.Combine(this.pResponseCallback, value);
+            }
+            remove
+            {
+                this.pResponseCallback = (TslResponseCallback)Delegate.Remove(this.pResponseCallback, value);
+            }
+        }
+
+        public void raise_ResponseEvent(TslReponseArgs resArgs)
+        {
+            if (this.pResponseCallback != null)
+            {
+                this.pResponseCallback(resArgs);
+            }
+        }
+
+        /// <summary>
+        /// Creates the instance lazily without a lock, so two threads making the first call at the
+        /// same moment can each build their own instance.
+        /// </summary>
+        public static IoT Instance()
+        {
+            if (IoT._pIoT == null)
+            {
+                IoT._pIoT = new IoT();
+            }
+            return IoT._pIoT;
+        }
+
+        /// <summary>
+        /// Stop releases the native clients but leaves the event subscriptions and the single
+        /// instance in place.
+        /// </summary>
+        public void Stop()
+        {
+            this.FreeMemory();
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            // Native memory is freed only on the finalizer path, when disposing is false; a call
+            // with true leaves it to Stop.
+            if (!disposing)
+            {
+                this.FreeMemory();
+            }
+        }
+    }
+}

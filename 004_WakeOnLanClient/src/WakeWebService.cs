@@ -1,0 +1,52 @@
+using System;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+
+namespace WakeOnLanClient
+{
+    /// <summary>
+    /// Http网络服务接口
+    /// </summary>
+    public class WakeWebService:IWakeWebService
+    {
+        public string Host { get; set; }
+        private static readonly HttpClient _client = new HttpClient();
+        public WakeWebService()
+        {
+            _client.DefaultRequestHeaders.Clear();
+        }
+
+
+        public async Task<TResponse> GetAsync<TResponse>(HttpRequest request) where TResponse : HttpResponse,new()
+        {
+            //添加请求头
+            foreach (var httpHeader in request.HttpHeaders)
+            {
+                _client.DefaultRequestHeaders.Add(httpHeader.Key,httpHeader.Value);
+            }
+            //发送并获取响应
+            string response =await (await _client.GetAsync(Host)).Content.ReadAsStringAsync();
+            //解析响应并返回
+            TResponse result = new TResponse {ResponseContent = response};
+            return result; 
+        }
+
+        public async Task<TResponse> PostAsync<TResponse>(HttpRequest request) where TResponse : HttpResponse, new()
+        {
+            //配置请求头
+            StringContent requestContent = new StringContent(request.Params);
+            foreach (var httpHeader in request.HttpHeaders)
+            {
+                requestContent.Headers.Add(httpHeader.Key,httpHeader.Value);
+            }
+            //配置请求类型
+            requestContent.Headers.ContentType = new MediaTypeHeaderValue(request.ContentType);
+            //发送并获取响应
+            string responContent = await (await _client.PostAsync(Host, requestContent)).Content.ReadAsStringAsync();
+            //解析响应并返回
+            TResponse result = new TResponse {ResponseContent = responContent};
+            return result;
+        }
+    }
+}
