@@ -121,6 +121,11 @@ namespace IoTLib
     {
         private ValueType _iotRequest;
 
+        public TslRequestArgs(ValueType iotRequest)
+        {
+            this._iotRequest = iotRequest;
+        }
+
         public ValueType TslRequest
         {
             get
@@ -395,6 +400,80 @@ namespace IoTLib
                 IoT._pIoT = new IoT();
             }
             return IoT._pIoT;
+        }
+
+        /// <summary>
+        /// Frees the clients of an earlier session, then creates the HTTP client that registers
+        /// the device described by deviceInfo at registerUri.
+        /// </summary>
+        public unsafe void InitIoT(string registerUri, string[] deviceInfo)
+        {
+            this.FreeMemory();
+            this._pIoTHttp = NativeModule.CreateIoTHttp(registerUri, deviceInfo);
+        }
+
+        /// <summary>
+        /// Registers the device with the product's credentials and keeps the device credentials
+        /// it is given as DeviceAuthProperty. False when InitIoT has not run or the service refuses.
+        /// </summary>
+        public unsafe bool RegDeviceToIoT(IoTProductAuth productAuth)
+        {
+            string deviceId;
+            string deviceSecret;
+            if (this._pIoTHttp == null ||
+                !NativeModule.IoTHttpRegister(this._pIoTHttp, productAuth.productKey, productAuth.productSecret, out deviceId, out deviceSecret))
+            {
+                return false;
+            }
+            this._ioTDeviceAuth = new IoTDeviceAuth
+            {
+                productKey = productAuth.productKey,
+                deviceId = deviceId,
+                deviceSecret = deviceSecret
+            };
+            return true;
+        }
+
+        /// <summary>
+        /// Opens the MQTT session at the config's host with the registered device's credentials.
+        /// ConnectStateEvent is raised on the caller's thread once the outcome is known, so a
+        /// handler may make a ServiceCall and wait for its reply.
+        /// </summary>
+        public unsafe void AuthenticateInIoT(CliIoTConfig config)
+        {
+            IoTMqtt* mqtt = this._pIoTMqtt;
+            if (mqtt != null)
+            {
+                NativeModule.DestroyIoTMqtt(mqtt);
+                NativeModule.DeleteSized((void*)mqtt, 4u);
+            }
+            this._pIoTMqtt = NativeModule.CreateIoTMqtt(this.OnNativeRequest);
+            bool isConnected = this._ioTDeviceAuth is IoTDeviceAuth auth &&
+                NativeModule.IoTMqttConnect(this._pIoTMqtt, config.host, auth.productKey, auth.deviceId, auth.deviceSecret);
+            this.raise_ConnectStateEvent(isConnected);
+        }
+
+        /// <summary>
+        /// Sends the request with basic's trace id and version, waits a bounded time for the
+        /// reply and fills an IoTTslResponse into response. True only when the reply came back
+        /// successfully.
+        /// </summary>
+        public unsafe bool ServiceCall(IoTTslBasic basic, IoTTslRequest request, ref ValueType response)
+        {
+            if (this._pIoTMqtt == null)
+            {
+                return false;
+            }
+            IoTTslResponse tslResponse;
+            bool isSuccess = NativeModule.IoTMqttServiceCall(this._pIoTMqtt, basic.traceId, basic.version,
+                request.method, request.@params, out tslResponse.code, out tslResponse.message, out tslResponse.data);
+            response = tslResponse;
+            return isSuccess;
+        }
+
+        private void OnNativeRequest(string method, string @params)
+        {
+            this.raise_RequestEvent(new TslRequestArgs(new IoTTslRequest { method = method, @params = @params }));
         }
 
         /// <summary>

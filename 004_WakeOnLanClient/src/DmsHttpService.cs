@@ -6,11 +6,7 @@ using System.Net.Http.Headers;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
-using IoT;
 using Newtonsoft.Json;
-using WakeOnLanClient.WakeServerApi.Component;
-using WakeOnLanClient.WakeServerApi.Model;
-using WakeOnLinDevice = WakeOnLanClient.WakeServerApi.Model.WakeOnLinDevice;
 
 namespace WakeOnLanClient
 {

@@ -1,4 +1,3 @@
-using Sytazo.IO.WakeupOnLan;
 using Newtonsoft.Json;
 using System;
 
@@ -8,7 +7,7 @@ namespace WakeOnLanClient
     /// Sends a magic packet to each MAC address in the command's JSON params, but only for methods
     /// whose name contains "wakeup".
     /// </summary>
-    sealed class IoTCommand : IWakeCommand
+    sealed class IoTCommand : ICommand, IWakeCommand
     {
         public CommandInfo CommandInfo { get; set; }
 

@@ -11,7 +11,7 @@ namespace WakeOnLanClient
     /// </summary>
     class IoTCommandService
     {
-        private Queue<Sytazo.IO.WakeupOnLan.ICommand> _iotCommands = new Queue<Sytazo.IO.WakeupOnLan.ICommand>();
+        private Queue<ICommand> _iotCommands = new Queue<ICommand>();
 
         private bool _bStop = false;
         private AutoResetEvent _event = new AutoResetEvent(false);
@@ -52,7 +52,7 @@ namespace WakeOnLanClient
             InvokeCommandExcute();
         }
 
-        public void AddCommand(Sytazo.IO.WakeupOnLan.ICommand command)
+        public void AddCommand(ICommand command)
         {
             _iotCommands.Enqueue(command);
             InvokeCommandExcute();

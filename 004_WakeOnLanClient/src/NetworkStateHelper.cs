@@ -14,6 +14,8 @@ namespace WakeOnLanClient
             m_network = new NetworkListManagerClass();
             Task.Run(() =>
             {
+                IsConnectedToInternet = m_network.IsConnectedToInternet;
+                m_network.NetworkConnectivityChanged += Network_NetworkConnectivityChanged;
             });
         }
 

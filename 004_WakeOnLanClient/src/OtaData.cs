@@ -5,7 +5,7 @@ namespace WakeOnLanClient
     /// <summary>
     /// 升级数据
     /// </summary>
-    public class OtaData
+    public partial class OtaData
     {
         /// <summary>
         /// 是否有升级

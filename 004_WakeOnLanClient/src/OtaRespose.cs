@@ -24,37 +24,19 @@ namespace WakeOnLanClient
         public string ZhCNValue { get; set; }
     }
 
-    public class OtaData
+    public partial class OtaData
     {
         [JsonProperty("createTime")]
         public string CreateTime { get; set; }
 
-        [JsonProperty("fileSize")]
-        public string FileSize { get; set; }
-
-        [JsonProperty("hasUpdate")]
-        public bool HasUpdate { get; set; }
-
         [JsonProperty("platform")]
         public string Platform { get; set; }
-
-        [JsonProperty("policyId")]
-        public string PolicyId { get; set; }
 
         [JsonProperty("region")]
         public Region Region { get; set; }
 
         [JsonProperty("stVersionId")]
         public string StVersionId { get; set; }
-
-        [JsonProperty("updateDesc")]
-        public string UpdateDesc { get; set; }
-
-        [JsonProperty("versionCode")]
-        public string VersionCode { get; set; }
-
-        [JsonProperty("downloadUrl")]
-        public string DownloadUrl { get; set; }
 
         [JsonProperty("locales")]
         public Locales Locales { get; set; }

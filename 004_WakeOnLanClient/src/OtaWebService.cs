@@ -8,8 +8,6 @@ using System.Runtime.InteropServices.ComTypes;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
-using WakeOnLanClient.WakeServerApi.Model;
-using WakeOnLinDevice = WakeOnLanClient.WakeServerApi.Model.WakeOnLinDevice;
 
 namespace WakeOnLanClient
 {

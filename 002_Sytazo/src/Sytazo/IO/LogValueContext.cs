@@ -15,12 +15,14 @@ namespace Sytazo.IO
         /// <param name="logLevel">日志等级。</param>
         /// <param name="logMessage">日志消息。</param>
         /// <param name="exception">试图传递的异常。</param>
+        /// <param name="callerFrame">调用日志方法的栈帧。</param>
         [DebuggerStepThrough]
-        public LogValueContext(LogLevel logLevel, string logMessage, Exception exception = null)
+        public LogValueContext(LogLevel logLevel, string logMessage, Exception exception = null, StackFrame callerFrame = null)
         {
             LogLevel = logLevel;
             LogMessage = logMessage;
             Exception = exception;
+            CallerFrame = callerFrame;
             // Local time is recorded when the context is made, not when the line is written.
             DateTime = DateTime.Now;
             ThreadId = Thread.CurrentThread.ManagedThreadId;
@@ -43,6 +45,11 @@ namespace Sytazo.IO
         ///     试图传递的异常。
         /// </summary>
         public Exception Exception { get; }
+
+        /// <summary>
+        ///     调用日志方法的栈帧。
+        /// </summary>
+        public StackFrame CallerFrame { get; }
 
         /// <summary>
         ///     产生日志信息时的日期和时间。
