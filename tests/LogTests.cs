@@ -36,6 +36,7 @@ namespace WakeOnLanClient.Tests
             Assert.Contains("info line", Read("last_info.txt"));
             Assert.Contains("info line", Read("all_info.txt"));
             Assert.DoesNotContain("info line", Read("all_message.txt"));
+            Assert.DoesNotContain("info line", Read("all_fatal.txt"));
             Assert.Contains("error line", Read("all_message.txt"));
             Assert.DoesNotContain("error line", Read("all_fatal.txt"));
             Assert.Contains("fatal line", Read("all_fatal.txt"));

@@ -435,18 +435,12 @@ namespace IoTLib
         }
 
         /// <summary>
-        /// Opens the MQTT session at the config's host with the registered device's credentials.
-        /// ConnectStateEvent is raised on the caller's thread once the outcome is known, so a
+        /// Opens the MQTT session at the config's host with the device's credentials from
+        /// RegDeviceToIoT, after InitIoT has freed any earlier session. ConnectStateEvent is raised on the caller's thread once the outcome is known, so a
         /// handler may make a ServiceCall and wait for its reply.
         /// </summary>
         public unsafe void AuthenticateInIoT(CliIoTConfig config)
         {
-            IoTMqtt* mqtt = this._pIoTMqtt;
-            if (mqtt != null)
-            {
-                NativeModule.DestroyIoTMqtt(mqtt);
-                NativeModule.DeleteSized((void*)mqtt, 4u);
-            }
             this._pIoTMqtt = NativeModule.CreateIoTMqtt(this.OnNativeRequest);
             bool isConnected = this._ioTDeviceAuth is IoTDeviceAuth auth &&
                 NativeModule.IoTMqttConnect(this._pIoTMqtt, config.host, auth.productKey, auth.deviceId, auth.deviceSecret);

@@ -1,6 +1,7 @@
 // Stand-in for the balloon members of Hardcodet.Wpf.TaskbarNotification (not served by any
 // registry here). The TaskbarIcon itself is H.NotifyIcon.Wpf's, which maps the same XAML
 // namespace; these hand on to its ShowNotification.
+using System;
 using H.NotifyIcon;
 using H.NotifyIcon.Core;
 
@@ -18,7 +19,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
     {
         public static void ShowBalloonTip(this TaskbarIcon taskbarIcon, string title, string message, BalloonIcon symbol)
         {
-            taskbarIcon.ShowNotification(title, message, (NotificationIcon)symbol);
+            taskbarIcon.ShowNotification(title, message, Enum.Parse<NotificationIcon>(symbol.ToString()));
         }
     }
 }
