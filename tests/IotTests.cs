@@ -78,14 +78,16 @@ namespace WakeOnLanClient.Tests
             Assert.Equal(new[] { "1 / Board 101", "2 / Board 102" }, devices.ConvertAll(d => d.DeviceName));
             Assert.Empty(await _platform.NewDmsWebService().GetDeviceNameByCodeAndWakeupServerId("654321", id));
 
+            // The wake trigger reaches only connected wake servers; without MACs it wakes nothing.
+            Assert.Equal(1, await WakeAsync(id));
             Connect.DisconnectIot();
             var watch = Stopwatch.StartNew();
-            while (await WakeAsync(id, "00:11:22:33:44:55") > 0 && watch.Elapsed < TimeSpan.FromSeconds(5))
+            while (await WakeAsync(id) > 0 && watch.Elapsed < TimeSpan.FromSeconds(5))
             {
                 await Task.Delay(100);
             }
 
-            Assert.Equal(0, await WakeAsync(id, "00:11:22:33:44:55"));
+            Assert.Equal(0, await WakeAsync(id));
         }
 
         [Fact]
