@@ -33,13 +33,8 @@ namespace lanraDex.Threading
                 }
 
                 _currentList.Add(t);
-                if (!TryStartWorker())
-                {
-                    return;
-                }
+                StartWorker();
             }
-
-            Task.Run(DoAllTaskAsync);
         }
 
         /// <summary>
@@ -50,13 +45,8 @@ namespace lanraDex.Threading
             lock (_locker)
             {
                 _isInitialized = true;
-                if (!TryStartWorker())
-                {
-                    return;
-                }
+                StartWorker();
             }
-
-            Task.Run(DoAllTaskAsync);
         }
 
         /// <summary>
@@ -84,17 +74,17 @@ namespace lanraDex.Threading
         }
 
         /// <summary>
-        /// Called under the lock: true when the caller has to start the one worker.
+        /// Called under the lock: starts the one worker when there is work it may do.
         /// </summary>
-        private bool TryStartWorker()
+        private void StartWorker()
         {
             if (!_isInitialized || _isRunning || _currentList.Count == 0)
             {
-                return false;
+                return;
             }
 
             _isRunning = true;
-            return true;
+            Task.Run(DoAllTaskAsync);
         }
 
         private async Task DoAllTaskAsync()
