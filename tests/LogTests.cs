@@ -57,13 +57,17 @@ namespace WakeOnLanClient.Tests
         [Fact]
         public async Task AllFileRotatesPastTheMaximumSize()
         {
-            var disposer = Configure(new LoggerConfiguration(_folder) { DefaultMaximumFileSize = 10, DefaultMaxSizeRollBackups = 3 });
+            var disposer = Configure(new LoggerConfiguration(_folder) { DefaultMaximumFileSize = 200, DefaultMaxSizeRollBackups = 3 });
 
-            Log.Info("a line longer than ten bytes");
+            Log.Info("a line longer than the limit " + new string('x', 200));
+            await Task.Delay(500);
+            Log.Info("short");
             await disposer.NotifyAndWaitLoggerDisposedAsync();
 
-            Assert.Contains("a line longer than ten bytes", Read("all_info.txt.1"));
-            Assert.False(File.Exists(Path.Combine(_folder, "all_info.txt")));
+            // The short line comes in its own batch after the rotation: the count starts again,
+            // so it stays in the all-file and the long line stays in ".1".
+            Assert.Contains("a line longer than the limit", Read("all_info.txt.1"));
+            Assert.Contains("short", Read("all_info.txt"));
         }
 
         [Fact]

@@ -137,6 +137,7 @@ namespace Sytazo.IO
             {
                 VersionFileHelper.ControlFileVersion(AllLogFilePath,
                     MaxSizeRollBackups);
+                CurrentAllLogFileSize = 0;
             }
             catch (Exception)
             {
