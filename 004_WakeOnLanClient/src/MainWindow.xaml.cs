@@ -239,7 +239,7 @@ namespace WakeOnLanClient
         private void AddAppToFirewall()
         {
             // Runs on the thread pool so the firewall change does not hold up window creation.
-            Task.Run(() => { Firewall.AddAppToFirewall(Assembly.GetEntryAssembly().Location); });
+            Task.Run(() => { Firewall.AddAppToFirewall(Environment.ProcessPath); });
         }
 
         #region network
