@@ -71,6 +71,14 @@ namespace WakeOnLanClient.Tests
         }
 
         [Fact]
+        public void LineIsStampedOnA24HourClock()
+        {
+            var context = new LogValueContext(LogLevel.Information, "line");
+
+            Assert.StartsWith($"[{context.DateTime:yyyy-MM-dd HH:mm:ss,fff}][", context.ToString());
+        }
+
+        [Fact]
         public async Task SecondConfigureWithoutDisposerThrows()
         {
             var disposer = Configure(new LoggerConfiguration(_folder));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 
@@ -57,9 +58,9 @@ namespace Sytazo.IO
         }
 
         /// <summary>
-        /// Static: every thread and instance reads and writes this same dictionary, and Dictionary
-        /// does no locking of its own.
+        /// Static: every thread and instance reads and writes this same dictionary, which is safe
+        /// for use from several threads at once.
         /// </summary>
-        internal static readonly Dictionary<string, string?> CustomProperties = new Dictionary<string, string?>();
+        internal static readonly ConcurrentDictionary<string, string?> CustomProperties = new ConcurrentDictionary<string, string?>();
     }
 }

@@ -64,10 +64,10 @@ namespace Sytazo.IO
         /// <inheritdoc />
         public override string ToString()
         {
-            // "hh" is a 12-hour clock with no AM/PM marker, so 01:00 and 13:00 both print as 01.
+            // "HH" is a 24-hour clock, so 01:00 and 13:00 print as 01 and 13.
             // The exception text, when present, follows the message after one space.
             return
-                $"[{DateTime:yyyy-MM-dd hh:mm:ss,fff}][{DefaultLogLevelConverter.LogLevelToText(LogLevel)}][{ThreadName}:{ThreadId}] {LogMessage}{(Exception != null ? " " + Exception : string.Empty)}";
+                $"[{DateTime:yyyy-MM-dd HH:mm:ss,fff}][{DefaultLogLevelConverter.LogLevelToText(LogLevel)}][{ThreadName}:{ThreadId}] {LogMessage}{(Exception != null ? " " + Exception : string.Empty)}";
         }
 
         /// <summary>
