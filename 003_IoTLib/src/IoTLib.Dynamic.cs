@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
+using System.Threading;
 
 namespace IoTLib
 {
@@ -213,6 +214,7 @@ namespace IoTLib
         private unsafe IoTHttp* _pIoTHttp;
         private unsafe IoTMqtt* _pIoTMqtt;
         private ValueType _ioTDeviceAuth;
+        private readonly object _eventLock = new object();
 
         /// <summary>
         /// Frees the HTTP client first and then the MQTT client. Each pointer is set to null after
@@ -267,137 +269,155 @@ namespace IoTLib
         {
             add
             {
-                // The add and remove accessors rewrite the delegate field with no lock, so
-                // subscribing from several threads at once can lose a handler.
-                this.pConnectStateCallback = (ConnectStateCallback)Delegate.Combine(this.pConnectStateCallback, value);
+                // The add and remove accessors rewrite the delegate field under one lock, so
+                // subscribing from several threads at once keeps every handler.
+                lock (this._eventLock)
+                {
+                    this.pConnectStateCallback = (ConnectStateCallback)Delegate.Combine(this.pConnectStateCallback, value);
+                }
             }
             remove
             {
-                this.pConnectStateCallback = (ConnectStateCallback)Delegate.Remove(this.pConnectStateCallback, value);
+                lock (this._eventLock)
+                {
+                    this.pConnectStateCallback = (ConnectStateCallback)Delegate.Remove(this.pConnectStateCallback, value);
+                }
             }
         }
 
         /// <summary>
         /// A null check guards each raise method, so raising with no subscribers does nothing.
-        /// Between the check and the call, the field is read a second time.
+        /// The field is read once, so a handler removed meanwhile cannot leave it null at the call.
         /// </summary>
         public void raise_ConnectStateEvent([MarshalAs(UnmanagedType.U1)] bool isConnected)
         {
-            if (this.pConnectStateCallback != null)
-            {
-                this.pConnectStateCallback(isConnected);
-            }
+            this.pConnectStateCallback?.Invoke(isConnected);
         }
 
         public event MyLogCallBack LogEvent
         {
             add
             {
-                this.pLogCallback = (MyLogCallBack)Delegate.Combine(this.pLogCallback, value);
+                lock (this._eventLock)
+                {
+                    this.pLogCallback = (MyLogCallBack)Delegate.Combine(this.pLogCallback, value);
+                }
             }
             remove
             {
-                this.pLogCallback = (MyLogCallBack)Delegate.Remove(this.pLogCallback, value);
+                lock (this._eventLock)
+                {
+                    this.pLogCallback = (MyLogCallBack)Delegate.Remove(this.pLogCallback, value);
+                }
             }
         }
 
         public void raise_LogEvent(LogArgs logArgs)
         {
-            if (this.pLogCallback != null)
-            {
-                this.pLogCallback(logArgs);
-            }
+            this.pLogCallback?.Invoke(logArgs);
         }
 
         public event TslTopicCallback TopicEvent
         {
             add
             {
-                this.pTopicCallback = (TslTopicCallback)Delegate.Combine(this.pTopicCallback, value);
+                lock (this._eventLock)
+                {
+                    this.pTopicCallback = (TslTopicCallback)Delegate.Combine(this.pTopicCallback, value);
+                }
             }
             remove
             {
-                this.pTopicCallback = (TslTopicCallback)Delegate.Remove(this.pTopicCallback, value);
+                lock (this._eventLock)
+                {
+                    this.pTopicCallback = (TslTopicCallback)Delegate.Remove(this.pTopicCallback, value);
+                }
             }
         }
 
         public void raise_TopicEvent(TopicArgs topicArgs)
         {
-            if (this.pTopicCallback != null)
-            {
-                this.pTopicCallback(topicArgs);
-            }
+            this.pTopicCallback?.Invoke(topicArgs);
         }
 
         public event TslBasicCallback BasicEvent
         {
             add
             {
-                this.pBasicCallback = (TslBasicCallback)Delegate.Combine(this.pBasicCallback, value);
+                lock (this._eventLock)
+                {
+                    this.pBasicCallback = (TslBasicCallback)Delegate.Combine(this.pBasicCallback, value);
+                }
             }
             remove
             {
-                this.pBasicCallback = (TslBasicCallback)Delegate.Remove(this.pBasicCallback, value);
+                lock (this._eventLock)
+                {
+                    this.pBasicCallback = (TslBasicCallback)Delegate.Remove(this.pBasicCallback, value);
+                }
             }
         }
 
         public void raise_BasicEvent(BasicArgs basicArgs)
         {
-            if (this.pBasicCallback != null)
-            {
-                this.pBasicCallback(basicArgs);
-            }
+            this.pBasicCallback?.Invoke(basicArgs);
         }
 
         public event TslReqestCallback RequestEvent
         {
             add
             {
-                this.pRequestCallback = (TslReqestCallback)Delegate.Combine(this.pRequestCallback, value);
+                lock (this._eventLock)
+                {
+                    this.pRequestCallback = (TslReqestCallback)Delegate.Combine(this.pRequestCallback, value);
+                }
             }
             remove
             {
-                this.pRequestCallback = (TslReqestCallback)Delegate.Remove(this.pRequestCallback, value);
+                lock (this._eventLock)
+                {
+                    this.pRequestCallback = (TslReqestCallback)Delegate.Remove(this.pRequestCallback, value);
+                }
             }
         }
 
         public void raise_RequestEvent(TslRequestArgs reqArgs)
         {
-            if (this.pRequestCallback != null)
-            {
-                this.pRequestCallback(reqArgs);
-            }
+            this.pRequestCallback?.Invoke(reqArgs);
         }
 
         public event TslResponseCallback ResponseEvent
         {
             add
             {
-                this.pResponseCallback = (TslResponseCallback)Delegate.Combine(this.pResponseCallback, value);
+                lock (this._eventLock)
+                {
+                    this.pResponseCallback = (TslResponseCallback)Delegate.Combine(this.pResponseCallback, value);
+                }
             }
             remove
             {
-                this.pResponseCallback = (TslResponseCallback)Delegate.Remove(this.pResponseCallback, value);
+                lock (this._eventLock)
+                {
+                    this.pResponseCallback = (TslResponseCallback)Delegate.Remove(this.pResponseCallback, value);
+                }
             }
         }
 
         public void raise_ResponseEvent(TslReponseArgs resArgs)
         {
-            if (this.pResponseCallback != null)
-            {
-                this.pResponseCallback(resArgs);
-            }
+            this.pResponseCallback?.Invoke(resArgs);
         }
 
         /// <summary>
-        /// Creates the instance lazily without a lock, so two threads making the first call at the
-        /// same moment can each build their own instance.
+        /// Creates the instance lazily; when two threads make the first call at the same moment,
+        /// only the first instance stored is kept and both get it.
         /// </summary>
         public static IoT Instance()
         {
             if (IoT._pIoT == null)
             {
-                IoT._pIoT = new IoT();
+                Interlocked.CompareExchange(ref IoT._pIoT, new IoT(), null);
             }
             return IoT._pIoT;
         }
