@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -22,6 +23,33 @@ namespace WakeOnLanClient.Tests
             unreadable.CommandError += (s, e) => error = e;
             unreadable.Wakeup();
             Assert.NotNull(error);
+        }
+
+        [Fact]
+        public async Task EachGetSendsOnlyItsOwnHeaders()
+        {
+            int port;
+            using (var probe = new TcpListener(IPAddress.Loopback, 0))
+            {
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            }
+            using var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            var service = new WakeWebService { Host = "http://127.0.0.1:" + port + "/" };
+
+            var seen = new List<string>();
+            foreach (var method in new[] { "getArea", "getUpdateData" })
+            {
+                var get = service.GetAsync<HttpJsonResponse>(new HttpRequest { HttpHeaders = new Dictionary<string, string> { { "method", method } } });
+                var context = await listener.GetContextAsync();
+                seen.Add(context.Request.Headers["method"]);
+                context.Response.Close();
+                await get;
+            }
+
+            Assert.Equal(new[] { "getArea", "getUpdateData" }, seen);
         }
 
         private static int FreeUdpPort()

@@ -24,7 +24,8 @@ namespace WakeOnLanClient
                 WindowStyle = ProcessWindowStyle.Hidden
             };
             // Blocks the caller until netsh exits.
-            Process.Start(processStartInfo).WaitForExit();
+            using var process = Process.Start(processStartInfo);
+            process.WaitForExit();
         }
     }
 }

@@ -52,8 +52,8 @@ namespace WakeOnLanClient
         public static string GetMimi(string mimeName, string property)
         {
             string result = string.Empty;
-            var wmi = new ManagementClass(mimeName);
-            var objCol = wmi.GetInstances();
+            using var wmi = new ManagementClass(mimeName);
+            using var objCol = wmi.GetInstances();
             foreach (var obj in objCol)
             {
                 if (!(obj[property] is string singleObj))
@@ -134,8 +134,9 @@ namespace WakeOnLanClient
             // string literal.
             string deviceId = (ni.Id ?? string.Empty).Replace("\\", "\\\\").Replace("'", "\\'");
             var query = new ObjectQuery($"SELECT * FROM MSFT_NetAdapter WHERE ConnectorPresent = True AND DeviceID = '{deviceId}'");
-            var searcher = new ManagementObjectSearcher(scope, query);
-            return searcher.Get().Count > 0;
+            using var searcher = new ManagementObjectSearcher(scope, query);
+            using var adapters = searcher.Get();
+            return adapters.Count > 0;
         }
     }
 }

@@ -1,5 +1,5 @@
 using Sytazo.IO;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -7,27 +7,28 @@ namespace WakeOnLanClient
 {
     /// <summary>
     /// A single background worker runs the queued commands in order and waits on the event while
-    /// the queue is empty.
+    /// the queue is empty. A worker started again begins only after the one before it has ended.
     /// </summary>
     class IoTCommandService
     {
-        private Queue<ICommand> _iotCommands = new Queue<ICommand>();
+        private ConcurrentQueue<ICommand> _iotCommands = new ConcurrentQueue<ICommand>();
 
-        private bool _bStop = false;
+        private volatile bool _bStop = false;
         private AutoResetEvent _event = new AutoResetEvent(false);
+        private Task _worker = Task.CompletedTask;
 
         public void Start()
         {
-            Task.Run(() =>
+            _bStop = false;
+            _worker = _worker.ContinueWith(_ =>
             {
-                _bStop = false;
                 while (!_bStop)
                 {
-                    if (_iotCommands.Count > 0)
+                    if (_iotCommands.TryDequeue(out var queued))
                     {
                         // Commands that are not IoTCommand are dequeued and dropped without
                         // running.
-                        var command = _iotCommands.Dequeue() as IoTCommand;
+                        var command = queued as IoTCommand;
                         command?.Wakeup();
                     }
                     else
@@ -35,7 +36,7 @@ namespace WakeOnLanClient
                         _event.WaitOne();
                     }
                 }
-            });
+            }, TaskScheduler.Default);
         }
 
         public void InvokeCommandExcute()

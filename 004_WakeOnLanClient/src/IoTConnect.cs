@@ -131,7 +131,7 @@ namespace WakeOnLanClient
             }, new IoTTslRequest
             {
                 method = "uploadWakeServerInfo",
-                @params = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes("{\"name\":\"" + IotConfig.ServerName + "\",\"bindCode\":\"" + IotConfig.BindingCode + "\"}"))
+                @params = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { name = IotConfig.ServerName, bindCode = IotConfig.BindingCode })))
             },ref rspValue);
             IoTTslResponse rspData = (IoTTslResponse)rspValue;
 

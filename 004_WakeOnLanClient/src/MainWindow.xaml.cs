@@ -79,8 +79,8 @@ namespace WakeOnLanClient
             }));
 
         /// <summary>
-        /// Stays 0 until IoT registration reports an id. Below 1 means not registered, and both UDP
-        /// handlers then send nothing.
+        /// Stays 0 until IoT registration reports an id, and goes back to 0 when the config is
+        /// deleted. Below 1 means not registered, and both UDP handlers then send nothing.
         /// </summary>
         public int ServiceId { get; set; }
 
@@ -203,6 +203,7 @@ namespace WakeOnLanClient
 
                 _bytellWindow.Hide();
                 IsRunning = false;
+                ServiceId = 0;
                 isInit = true;
                 isLoading = false;
                 isCompleted = false;

@@ -148,9 +148,9 @@ namespace WakeOnLanClient
             }
             catch (Exception e)
             {
-                // Any failure in the loop lands here and ends the pull. The spinner is not stopped
-                // on this path.
-                IsDisconnected = false;
+                // Any failure in the loop lands here and ends the pull. Marking the window
+                // disconnected stops the spinner; Reconnect pulls again.
+                IsDisconnected = true;
                 Log.Fatal($"网络连接失败:{e.Message}");
             }
             // This runs on both the normal and the failure path, so later pulls are not blocked.

@@ -46,15 +46,15 @@ namespace WakeOnLanClient
             {
                 try
                 {
+                    // One socket for the whole loop, so no datagram is lost between two receives;
+                    // it is closed when the loop ends or a receive throws.
+                    using UdpClient listener = new UdpClient(AddressFamily.InterNetwork);
+                    IPEndPoint localEp = new IPEndPoint(IPAddress.Any, port);
+                    listener.Client.Bind(localEp);
                     while (!_stopLisen)
                     {
-                        UdpClient listener = new UdpClient(AddressFamily.InterNetwork);
-                        IPEndPoint localEp = new IPEndPoint(IPAddress.Any, port);
-                        listener.Client.Bind(localEp);
                         var receive = await listener.ReceiveAsync();
                         string message = Encoding.ASCII.GetString(receive.Buffer);
-                        listener.Close();
-                        listener.Dispose();
                         ReceiveStringInfo?.Invoke(this, message);
                     }
                 }

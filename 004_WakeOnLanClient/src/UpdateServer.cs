@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Neon.Downloader;
 using Newtonsoft.Json;
 using System.IO;
+using System.Security.Cryptography;
 using Sytazo.IO;
 
 namespace WakeOnLanClient
@@ -70,7 +71,7 @@ namespace WakeOnLanClient
                             Log.Info($"OTA: 检查完成，是否有新版本：{otaData.HasUpdate}，版本：{otaData.VersionCode}，文件大小：{otaData.FileSize}，升级内容：{otaData.UpdateDesc}");
                             if (otaData.HasUpdate)
                             {
-                                string fileName = $"WakeOnLanServiceSetup_{otaData.VersionCode}_{DateTime.Now.ToString("yyyyMMddHHmmssffff")}.exe";
+                                string fileName = $"WakeOnLanServiceSetup_{otaData.VersionCode}.exe";
                                 var saveFilePath = Path.Combine(fileDir, fileName);
                                 if (!File.Exists(saveFilePath))
                                 {
@@ -80,7 +81,7 @@ namespace WakeOnLanClient
                                     isDownloading = false;
 
                                     Log.Info($"OTA: 开始安装新版本：{saveFilePath}");
-                                    InstallWakeService(saveFilePath);
+                                    InstallWakeService(saveFilePath, otaData.FileMd5);
                                 }
                                 else
                                 {
@@ -110,13 +111,27 @@ namespace WakeOnLanClient
             });
         }
 
-        private void InstallWakeService(string filePath)
+        private void InstallWakeService(string filePath, string fileMd5)
         {
             try
             {
                 if (!File.Exists(filePath))
                 {
                     Log.Info($"OTA: 安装新版本失败：" + filePath + " 不存在");
+                    return;
+                }
+
+                // Only an installer whose MD5 is the update data's fileMd5 runs; any other is
+                // deleted, so the next check downloads it again.
+                string downloadedMd5;
+                using (var stream = File.OpenRead(filePath))
+                {
+                    downloadedMd5 = Convert.ToHexString(MD5.HashData(stream));
+                }
+                if (!string.Equals(downloadedMd5, fileMd5, StringComparison.OrdinalIgnoreCase))
+                {
+                    Log.Fatal($"OTA: 安装新版本失败：" + filePath + " MD5校验失败");
+                    File.Delete(filePath);
                     return;
                 }
 

@@ -21,12 +21,13 @@ namespace WakeOnLanClient
         public async Task<TResponse> GetAsync<TResponse>(HttpRequest request) where TResponse : HttpResponse,new()
         {
             //添加请求头
+            var requestMessage = new HttpRequestMessage(HttpMethod.Get, Host);
             foreach (var httpHeader in request.HttpHeaders)
             {
-                _client.DefaultRequestHeaders.Add(httpHeader.Key,httpHeader.Value);
+                requestMessage.Headers.Add(httpHeader.Key,httpHeader.Value);
             }
             //发送并获取响应
-            string response =await (await _client.GetAsync(Host)).Content.ReadAsStringAsync();
+            string response =await (await _client.SendAsync(requestMessage)).Content.ReadAsStringAsync();
             //解析响应并返回
             TResponse result = new TResponse {ResponseContent = response};
             return result; 

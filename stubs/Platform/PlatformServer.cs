@@ -300,6 +300,7 @@ namespace Platform
                 ["hasUpdate"] = hasUpdate,
                 ["versionCode"] = _data.Release.VersionCode,
                 ["fileSize"] = new FileInfo(_data.Release.File).Length,
+                ["fileMd5"] = Convert.ToHexString(MD5.HashData(File.ReadAllBytes(_data.Release.File))),
                 ["updateDesc"] = _data.Release.UpdateDesc,
                 ["downloadUrl"] = BaseUrl + "/download/" + Path.GetFileName(_data.Release.File)
             };
