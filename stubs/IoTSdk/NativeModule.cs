@@ -1,4 +1,4 @@
-// Stand-in for the native IoT device SDK that 003_IoTLib wraps: the IoTHttp and IoTMqtt clients,
+// Stand-in for the native IoT device SDK that IoTLib wraps: the IoTHttp and IoTMqtt clients,
 // the module functions IoTLib calls and the std::string that TopicArgs reads. It is a small
 // managed replacement, not the vendor's SDK: registration over HttpClient, the MQTT session over
 // MQTTnet, speaking the wire format that stubs/Platform serves:
