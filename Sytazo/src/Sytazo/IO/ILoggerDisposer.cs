@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using lanraDex.Threading;
+using dotnetCampus.Threading;
 
 namespace Sytazo.IO
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
-using lanraDex.Threading;
+using dotnetCampus.Threading;
 
 namespace Sytazo.IO
 {

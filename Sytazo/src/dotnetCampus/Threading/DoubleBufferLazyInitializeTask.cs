@@ -1,8 +1,11 @@
+// Stand-in for DoubleBufferLazyInitializeTask of the dotnetCampus.AsyncWorkerCollection source
+// package (not served by any registry here), whose other files Sytazo carries in this folder: the
+// members Log calls. Not the package's own code.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-namespace lanraDex.Threading
+namespace dotnetCampus.Threading
 {
     /// <summary>
     /// 双缓存任务：AddTask 写入当前缓存，一个后台工作者交换两个缓存，按顺序一批一批地交给执行委托。

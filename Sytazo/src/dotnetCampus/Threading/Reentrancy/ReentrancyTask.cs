@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 
-namespace lanraDex.Threading.Reentrancy
+namespace dotnetCampus.Threading.Reentrancy
 {
     /// <summary>
     /// 不可重入异步任务处理器。

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 
-namespace lanraDex.Threading
+namespace dotnetCampus.Threading
 {
     /// <summary>
     ///     非托管资源异步的释放器。
