@@ -223,26 +223,20 @@ namespace IoTLib
         /// </summary>
         private unsafe void FreeMemory()
         {
-            IoTMqtt* mqtt;
-            IoTHttp* http;
-            IoTHttp* tmp0 = this._pIoTHttp;
-            if (tmp0 != null)
+            if (this._pIoTHttp != null)
             {
-                http = tmp0;
                 // The native destructor has to run before the memory is released, because it may
                 // still read the object's fields.
-                NativeModule.DestroyIoTHttp(http);
+                NativeModule.DestroyIoTHttp(this._pIoTHttp);
                 // The size passed here has to match the size the native allocation used for this
                 // object.
-                NativeModule.DeleteSized((void*)http, 4u);
+                NativeModule.DeleteSized(this._pIoTHttp, 4u);
                 this._pIoTHttp = null;
             }
-            IoTMqtt* tmp2 = this._pIoTMqtt;
-            if (tmp2 != null)
+            if (this._pIoTMqtt != null)
             {
-                mqtt = tmp2;
-                NativeModule.DestroyIoTMqtt(mqtt);
-                NativeModule.DeleteSized((void*)mqtt, 4u);
+                NativeModule.DestroyIoTMqtt(this._pIoTMqtt);
+                NativeModule.DeleteSized(this._pIoTMqtt, 4u);
                 this._pIoTMqtt = null;
             }
         }
