@@ -4,7 +4,7 @@ namespace WakeOnLanClient
 {
     public static class DateTimeExtension
     {
-        public static long GetTimeSpan(this DateTime dateTime)
+        public static long GetTimestamp(this DateTime dateTime)
         {
             return (long)(dateTime - new DateTime(1970, 1, 1)).TotalMilliseconds;
         }

@@ -44,7 +44,7 @@ namespace WakeOnLanClient
                 {"module", "ifp-remotex-platform"},
                 {"rpcType", "dubbo"},
                 {"appKey", "ifp-remotex-platform"},
-                {"timestamp", DateTime.UtcNow.GetTimeSpan().ToString(CultureInfo.InvariantCulture)}
+                {"timestamp", DateTime.UtcNow.GetTimestamp().ToString(CultureInfo.InvariantCulture)}
             };
             ContentType = "application/json";
         }

@@ -25,19 +25,19 @@ namespace WakeOnLanClient
         {
             var result = new List<string>();
 
-            string processorId = GetMimi("Win32_Processor", "ProcessorId");
+            string processorId = GetWmiProperty("Win32_Processor", "ProcessorId");
             if (!string.IsNullOrEmpty(processorId))
             {
                 result.Add(processorId);
             }
 
-            string phymemId = GetMimi("Win32_PhysicalMemory", "SerialNumber");
+            string phymemId = GetWmiProperty("Win32_PhysicalMemory", "SerialNumber");
             if (!string.IsNullOrEmpty(phymemId))
             {
                 result.Add(phymemId);
             }
 
-            string diskdriveId = GetMimi("Win32_DiskDrive", "SerialNumber");
+            string diskdriveId = GetWmiProperty("Win32_DiskDrive", "SerialNumber");
             if (!string.IsNullOrEmpty(diskdriveId))
             {
                 result.Add(diskdriveId);
@@ -49,10 +49,10 @@ namespace WakeOnLanClient
         /// Returns the first instance whose property is a string, or an empty string when there is
         /// none.
         /// </summary>
-        public static string GetMimi(string mimeName, string property)
+        public static string GetWmiProperty(string wmiClassName, string property)
         {
             string result = string.Empty;
-            using var wmi = new ManagementClass(mimeName);
+            using var wmi = new ManagementClass(wmiClassName);
             using var objCol = wmi.GetInstances();
             foreach (var obj in objCol)
             {
@@ -110,7 +110,7 @@ namespace WakeOnLanClient
                     }
                     var broadCast = new IPAddress(address);
 
-                    if (broadCastAdds.Any(x => x.ToString() == broadCast.ToString()))
+                    if (broadCastAdds.Any(x => x == broadCast.ToString()))
                     {
                         continue;
                     }

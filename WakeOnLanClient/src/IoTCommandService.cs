@@ -39,7 +39,7 @@ namespace WakeOnLanClient
             }, TaskScheduler.Default);
         }
 
-        public void InvokeCommandExcute()
+        public void InvokeCommandExecute()
         {
             _event.Set();
         }
@@ -50,13 +50,13 @@ namespace WakeOnLanClient
         public void Stop()
         {
             _bStop = true;
-            InvokeCommandExcute();
+            InvokeCommandExecute();
         }
 
         public void AddCommand(ICommand command)
         {
             _iotCommands.Enqueue(command);
-            InvokeCommandExcute();
+            InvokeCommandExecute();
         }
     }
 }

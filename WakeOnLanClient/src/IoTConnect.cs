@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using IoTLib;
 using Newtonsoft.Json;
 using Sytazo.IO;
@@ -122,20 +121,20 @@ namespace WakeOnLanClient
                 return;
             }
 
-            IoTDeviceAuth authData = (IoTDeviceAuth)(IoT.Instance().DeviceAuthProperty);
+            IoTDeviceAuth authData = (IoTDeviceAuth)IoT.Instance().DeviceAuthProperty;
             ValueType rspValue = new IoTTslResponse();
-            bool sucess = IoT.Instance().ServiceCall(new IoTTslBasic
+            bool success = IoT.Instance().ServiceCall(new IoTTslBasic
             {
                 version = IotConfig.BasicVersion,
                 traceId = authData.deviceId
             }, new IoTTslRequest
             {
                 method = "uploadWakeServerInfo",
-                @params = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { name = IotConfig.ServerName, bindCode = IotConfig.BindingCode })))
+                @params = JsonConvert.SerializeObject(new { name = IotConfig.ServerName, bindCode = IotConfig.BindingCode })
             },ref rspValue);
             IoTTslResponse rspData = (IoTTslResponse)rspValue;
 
-            if (!sucess)
+            if (!success)
             {
                 ErrorEvent?.Invoke(this, "get device id failed");
                 return;

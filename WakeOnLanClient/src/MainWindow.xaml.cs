@@ -142,7 +142,7 @@ namespace WakeOnLanClient
         /// Taken once at construction, so every message from this process carries the same Uid, and
         /// it changes on each start.
         /// </summary>
-        private readonly string _timeSpan = DateTimeExtension.GetTimeSpan(DateTime.UtcNow).ToString(CultureInfo.InvariantCulture);
+        private readonly string _timestamp = DateTimeExtension.GetTimestamp(DateTime.UtcNow).ToString(CultureInfo.InvariantCulture);
         private UdpMultiServer _udpServer;
         private IotConnect _iotConnect;
         private bool m_hasConfig;
@@ -192,7 +192,7 @@ namespace WakeOnLanClient
         {
             // Removing the config returns the app to first run: the next start will not
             // auto-connect, and the flags below put the form back in its editable state.
-            _bytellWindow.DeletEvent += (s, e) =>
+            _bytellWindow.DeleteEvent += (s, e) =>
             {
                 var configPath = GetAppDataPath("cfg.ini");
 
@@ -312,8 +312,6 @@ namespace WakeOnLanClient
 
         private string GetHost(string[] args, string currentModel)
         {
-            #region region
-
             if (args.Length != 0 && args.Contains("/t") || args.Contains("-t") || args.Contains("--test"))
             {
                 if (args.Contains("dev"))
@@ -340,14 +338,10 @@ namespace WakeOnLanClient
             }
 
             return "https://api-gb.example";
-
-            #endregion
         }
 
         private string GetOtaHost(string[] args, string currentModel)
         {
-            #region
-
             if (args.Length != 0 && args.Contains("/t") || args.Contains("-t") || args.Contains("--test"))
             {
                 if (args.Contains("dev"))
@@ -372,14 +366,10 @@ namespace WakeOnLanClient
             }
 
             return "https://api.example/";
-
-            #endregion
         }
 
         private string GetModule(string[] args, string currentModel)
         {
-            #region
-
             if (args.Length != 0 && args.Contains("/t") || args.Contains("-t") || args.Contains("--test"))
             {
                 if (args.Contains("dev"))
@@ -404,8 +394,6 @@ namespace WakeOnLanClient
             }
 
             return "ifp-remotex-platform";
-
-            #endregion
         }
 
         /// <summary>
@@ -414,8 +402,6 @@ namespace WakeOnLanClient
         /// </summary>
         private string GetAppSecret(string[] args, string currentModel)
         {
-            #region
-
             if (args.Length != 0 && args.Contains("/t") || args.Contains("-t") || args.Contains("--test"))
             {
                 if (args.Contains("dev") || args.Contains("test"))
@@ -435,14 +421,10 @@ namespace WakeOnLanClient
             }
 
             return App_Secret;
-
-            #endregion
         }
 
         private string GetOtaAppSecret(string[] args, string currentModel)
         {
-            #region
-
             if (args.Length != 0 && args.Contains("/t") || args.Contains("-t") || args.Contains("--test"))
             {
                 if (args.Contains("dev") || args.Contains("test"))
@@ -462,8 +444,6 @@ namespace WakeOnLanClient
             }
 
             return App_OtaSecret;
-
-            #endregion
         }
 
         #endregion
@@ -512,7 +492,7 @@ namespace WakeOnLanClient
                     {
                         Id = ServiceId,
                         BindingCode = _configJson.BindingCode,
-                        Uid = _timeSpan,
+                        Uid = _timestamp,
                         ServerName = _configJson.ServerName
                     };
 
@@ -541,7 +521,7 @@ namespace WakeOnLanClient
                 {
                     Id = ServiceId,
                     BindingCode = _configJson.BindingCode,
-                    Uid = _timeSpan,
+                    Uid = _timestamp,
                     ServerName = _configJson.ServerName
                 };
 
@@ -627,7 +607,7 @@ namespace WakeOnLanClient
         {
             BindingCodeText.Text = _configJson.BindingCode;
             // A new setup gets "WOL server " plus month, day, hour and minute as eight digits.
-            SeverNameText.Text = _configJson.ServerName != null
+            ServerNameText.Text = _configJson.ServerName != null
                 ? _configJson.ServerName
                 : "WOL server " + DateTime.Now.ToString("MMddHHmm");
             AdminEmailTxt.Text = _configJson.AdminEmail;
@@ -637,16 +617,16 @@ namespace WakeOnLanClient
         {
             try
             {
-                var p = GetAppDataPath("cfg.ini");
+                var configPath = GetAppDataPath("cfg.ini");
                 // Config location used before the current folder. It is read once and moved to the
                 // current path, so later starts use only the new file.
-                var ol_p = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+                var oldConfigPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
                     "Velsatec\\Wakeup\\cfg.ini");
 
                 // The current file wins when both exist, and the old one is then left in place.
-                if (File.Exists(p))
+                if (File.Exists(configPath))
                 {
-                    var config = JsonConvert.DeserializeObject<ConfigJson>(File.ReadAllText(p));
+                    var config = JsonConvert.DeserializeObject<ConfigJson>(File.ReadAllText(configPath));
 
                     _configJson = config;
 
@@ -654,9 +634,9 @@ namespace WakeOnLanClient
                 }
                 else
                 {
-                    if (File.Exists(ol_p))
+                    if (File.Exists(oldConfigPath))
                     {
-                        var config = JsonConvert.DeserializeObject<ConfigJson>(File.ReadAllText(ol_p));
+                        var config = JsonConvert.DeserializeObject<ConfigJson>(File.ReadAllText(oldConfigPath));
 
                         _configJson = config;
 
@@ -664,7 +644,7 @@ namespace WakeOnLanClient
 
                         // Reached only when the new file is absent, so Move does not meet an
                         // existing target.
-                        File.Move(ol_p, p);
+                        File.Move(oldConfigPath, configPath);
                     }
                     else
                     {
@@ -696,7 +676,7 @@ namespace WakeOnLanClient
         {
             taskBarIcon.ShowBalloonTip("",
                 IsRunning ? "WOL Service is running." : "WOL Service is stopped.",
-                IsRunning ? Hardcodet.Wpf.TaskbarNotification.BalloonIcon.Info : BalloonIcon.Warning);
+                IsRunning ? BalloonIcon.Info : BalloonIcon.Warning);
 
             if (isCompleted)
             {
@@ -712,7 +692,7 @@ namespace WakeOnLanClient
         {
             AdminEmailTxt.Focus();
 
-            var servernameExpress = SeverNameText.GetBindingExpression(TextBox.TextProperty);
+            var servernameExpress = ServerNameText.GetBindingExpression(TextBox.TextProperty);
             var bind_code_express = BindingCodeText.GetBindingExpression(TextBox.TextProperty);
             var email_express = AdminEmailTxt.GetBindingExpression(TextBox.TextProperty);
 
@@ -766,7 +746,7 @@ namespace WakeOnLanClient
                 _configJson.ProductKey = iotRes.ProductKey;
                 _configJson.ProductSecret = iotRes.ProductSecret;
                 _configJson.BrokerHost = iotRes.BrokerUrl;
-                _configJson.ServerName = SeverNameText.Text;
+                _configJson.ServerName = ServerNameText.Text;
                 _configJson.BasicVersion = "1.0.0";
                 _configJson.BrokerVersion = "1.0.0";
 
@@ -811,13 +791,13 @@ namespace WakeOnLanClient
         /// </summary>
         private async void OnError(object sender, string error)
         {
-            await Dispatcher.InvokeAsync((() =>
+            await Dispatcher.InvokeAsync(() =>
             {
                 ErrorTip.Text = error;
                 isInit = true;
                 isLoading = false;
                 IsRunning = false;
-            }));
+            });
         }
 
         /// <summary>
@@ -836,7 +816,7 @@ namespace WakeOnLanClient
 
                 Hide();
 
-                _bytellWindow.ServerName = SeverNameText.Text;
+                _bytellWindow.ServerName = ServerNameText.Text;
                 _bytellWindow.Organization = Organization;
                 _bytellWindow.ServiceId = ServiceId;
                 _bytellWindow.BindingCode = BindingCodeText.Text;

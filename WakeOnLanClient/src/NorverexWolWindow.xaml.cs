@@ -41,24 +41,24 @@ namespace WakeOnLanClient
         {
             // Changing IsDisconnected updates the count text and refresh icon; clearing it also
             // starts a new device pull.
-            var mainWindow = s as NorverexWolWindow;
+            var window = s as NorverexWolWindow;
             if (e.NewValue is bool isDisconnected && isDisconnected)
             {
                 // While disconnected the count shows "/" instead of a number, and the spinner is
                 // stopped and the icon dimmed so it can't be clicked.
-                mainWindow.DeviceCount = "/ devices connected";
-                mainWindow.RefreshStoryboard.Stop(mainWindow.RefreshImage);
-                mainWindow.RefreshImage.IsEnabled = false;
-                mainWindow.RefreshImage.Opacity = 0.3;
+                window.DeviceCount = "/ devices connected";
+                window.RefreshStoryboard.Stop(window.RefreshImage);
+                window.RefreshImage.IsEnabled = false;
+                window.RefreshImage.Opacity = 0.3;
             }
             else
             {
                 // This uses the items already in the list, so the count is correct before the pull
                 // that follows finishes.
-                mainWindow.DeviceCount = $"{mainWindow.DeviceList.Items.Count} devices connected";
-                mainWindow.RefreshImage.IsEnabled = true;
-                mainWindow.RefreshImage.Opacity = 1;
-                await mainWindow.PullDevices();
+                window.DeviceCount = $"{window.DeviceList.Items.Count} devices connected";
+                window.RefreshImage.IsEnabled = true;
+                window.RefreshImage.Opacity = 1;
+                await window.PullDevices();
             }
         }));
         #endregion
@@ -67,7 +67,7 @@ namespace WakeOnLanClient
 
         public System.Windows.Media.Animation.Storyboard RefreshStoryboard => GetRefreshStoryboard();
 
-        public EventHandler DeletEvent;
+        public EventHandler DeleteEvent;
         public EventHandler<MouseButtonEventArgs> CloseEvent;
         public EventHandler<RoutedEventArgs> ReconnectEvent;
 
@@ -109,7 +109,7 @@ namespace WakeOnLanClient
 
             // Example: 14:05 gives "14:05 PM". The en-US culture fixes the AM/PM designator
             // whatever the machine's locale is.
-            RefreshTime = $"{DateTime.Now.ToString("HH:mm t\\M", new CultureInfo("en-US"))}";
+            RefreshTime = DateTime.Now.ToString("HH:mm t\\M", new CultureInfo("en-US"));
             _isPulling = true;
             int timeCount = 0;
             
@@ -164,7 +164,7 @@ namespace WakeOnLanClient
 
         private void Delete_Click(object sender, RoutedEventArgs e)
         {
-            DeletEvent?.Invoke(this, EventArgs.Empty);
+            DeleteEvent?.Invoke(this, EventArgs.Empty);
         }
 
         private async void RefreshImage_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

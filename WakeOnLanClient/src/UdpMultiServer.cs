@@ -12,11 +12,11 @@ namespace WakeOnLanClient
 {
     class UdpMultiServer
     {
-        private bool _stopLisen = false;
+        private bool _stopListen = false;
         public event EventHandler<string> ReceiveStringInfo;
         public string Header(string ip, string port)
         {
-            return "NOTIFY * HTTP/1.1\r\nCACHE-CONTROL: max-age=1800\r\nUSN: norverexdms8b1faa6483dbdf68a804a6df4ed\r\nNTS: ssdp:alive\r\nST: _norverexdmscast._udp\r\nUSER-AGENT: Windows_WakeUp_1.0\r\nHOST: " + ip + ":" + port.ToString() + "\r\n";
+            return "NOTIFY * HTTP/1.1\r\nCACHE-CONTROL: max-age=1800\r\nUSN: norverexdms8b1faa6483dbdf68a804a6df4ed\r\nNTS: ssdp:alive\r\nST: _norverexdmscast._udp\r\nUSER-AGENT: Windows_WakeUp_1.0\r\nHOST: " + ip + ":" + port + "\r\n";
         }
 
         public event EventHandler SendDataHandler;
@@ -27,7 +27,7 @@ namespace WakeOnLanClient
             {
                 try
                 {
-                    while (!_stopLisen)
+                    while (!_stopListen)
                     {
                         await Task.Delay(20000);
                         SendDataHandler?.Invoke(this, EventArgs.Empty);
@@ -51,7 +51,7 @@ namespace WakeOnLanClient
                     using UdpClient listener = new UdpClient(AddressFamily.InterNetwork);
                     IPEndPoint localEp = new IPEndPoint(IPAddress.Any, port);
                     listener.Client.Bind(localEp);
-                    while (!_stopLisen)
+                    while (!_stopListen)
                     {
                         var receive = await listener.ReceiveAsync();
                         string message = Encoding.ASCII.GetString(receive.Buffer);
@@ -72,7 +72,7 @@ namespace WakeOnLanClient
             if (isMulti)
             {
                 client.EnableBroadcast = true;
-                multiCastMsg = Header(ip.ToString(), port.ToString());
+                multiCastMsg = Header(ip, port.ToString());
                 multiCastMsg += $"DMS-DATA: {message}\r\n";
             }
             else
@@ -90,7 +90,7 @@ namespace WakeOnLanClient
         /// </summary>
         public void Stop()
         {
-            _stopLisen = true;
+            _stopListen = true;
         }
     }
 }

@@ -21,10 +21,10 @@ namespace WakeOnLanClient
 
         public UpdateServer()
         {
-            _downloader.OnError += OnOnError;
+            _downloader.OnError += OnDownloadError;
         }
 
-        private void OnOnError(Exception ex)
+        private void OnDownloadError(Exception ex)
         {
             Log.Fatal("唤醒服务安装包下载错误:" + ex.Message);
         }
@@ -45,7 +45,7 @@ namespace WakeOnLanClient
         
         public void Start()
         {
-            var fileDir = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Norverex WOL\\Temp\\");
+            var fileDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Norverex WOL\\Temp\\");
             try
             {
                 Directory.CreateDirectory(fileDir);
@@ -87,8 +87,6 @@ namespace WakeOnLanClient
                                 {
                                     Log.Info($"OTA: 新版本已经存在：{fileName}");
                                 }
-
-                                saveFilePath = null;
                             }
                         }
                     }
@@ -162,7 +160,7 @@ namespace WakeOnLanClient
 
         private string GetVersion()
         {
-            return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            return Assembly.GetExecutingAssembly().GetName().Version.ToString();
         }
     }
 }

@@ -14,9 +14,9 @@ namespace WakeOnLanClient
             {
                 if (!string.IsNullOrEmpty(stringValue))
                 {
-                    Regex emailRegex = new Regex(@"^\d{6}$");
+                    Regex codeRegex = new Regex(@"^\d{6}$");
 
-                    if (!emailRegex.IsMatch(stringValue))
+                    if (!codeRegex.IsMatch(stringValue))
                     {
                         return new ValidationResult(false, "At least 6 digit.");
                     }

@@ -44,9 +44,9 @@ namespace WakeOnLanClient
             //配置请求类型
             requestContent.Headers.ContentType = new MediaTypeHeaderValue(request.ContentType);
             //发送并获取响应
-            string responContent = await (await _client.PostAsync(Host, requestContent)).Content.ReadAsStringAsync();
+            string responseContent = await (await _client.PostAsync(Host, requestContent)).Content.ReadAsStringAsync();
             //解析响应并返回
-            TResponse result = new TResponse {ResponseContent = responContent};
+            TResponse result = new TResponse {ResponseContent = responseContent};
             return result;
         }
     }

@@ -18,7 +18,7 @@ namespace WakeOnLanClient
     public class Locales
     {
         [JsonProperty("en")]
-        public string EnVaue { get; set; }
+        public string EnValue { get; set; }
 
         [JsonProperty("zh-cn")]
         public string ZhCNValue { get; set; }
@@ -72,7 +72,7 @@ namespace WakeOnLanClient
                 {"module", "ifp-ota-platform"},
                 {"rpcType", "dubbo"},
                 {"appKey", "YOUR_OTA_APP_KEY"},
-                {"timestamp", DateTime.UtcNow.GetTimeSpan().ToString(CultureInfo.InvariantCulture)}
+                {"timestamp", DateTime.UtcNow.GetTimestamp().ToString(CultureInfo.InvariantCulture)}
             };
             ContentType = "application/json";
         }
