@@ -152,10 +152,8 @@ namespace Sytazo.IO
                 {
                     // FileShare.None locks the file for the whole batch. Any other open fails and
                     // lands in the retry loop.
-                    var stream = new FileStream(filePath, FileMode.Append, FileAccess.Write,
+                    return new FileStream(filePath, FileMode.Append, FileAccess.Write,
                         FileShare.None);
-
-                    return stream;
                 }
                 catch (Exception)
                 {

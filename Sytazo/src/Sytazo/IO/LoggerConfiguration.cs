@@ -244,8 +244,7 @@ namespace Sytazo.IO
             // earlier always wins.
             if (CommonLogValuesFormatter == null)
             {
-                var logValuesConvertor = new DefaultLogValuesFormatter();
-                CommonLogValuesFormatter = logValuesConvertor;
+                CommonLogValuesFormatter = new DefaultLogValuesFormatter();
             }
             // Called even when the common formatter was already set, so that every per-level
             // formatter left null falls back to it before the writers capture it.
